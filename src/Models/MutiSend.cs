@@ -56,7 +56,7 @@ namespace IXTANEX.Models
             if(index >= 0 && index < mutiSendBeans.Count)
             {
                 var item = mutiSendBeans[index];
-                mainWindowViewModel.Send(item.Data,item.IsHex, item.Sum,item.Crc16,item.CrLf);
+                mainWindowViewModel.Send(item.Data,item.IsHex, item.Crc16, item.Sum, item.CrLf);
             }
         }
         /// <summary>
@@ -73,7 +73,7 @@ namespace IXTANEX.Models
                     var item = mutiSendBeans[i];
                     if (item.Choose)
                     {
-                        mainWindowViewModel.Send(item.Data, item.IsHex, item.Sum, item.Crc16, item.CrLf);
+                        mainWindowViewModel.Send(item.Data, item.IsHex, item.Crc16, item.Sum, item.CrLf);
                     }
 
                     Thread.Sleep(item.Delay);

@@ -1,4 +1,3 @@
-using HandyControl.Data;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using System;
@@ -26,7 +25,6 @@ using WITCommunication.Enum;
 using WITCommunication.Service.Device;
 using IXTANEX.Models;
 using IXTANEX.Views;
-using IXTANEX.Properties;
 
 namespace IXTANEX.ViewModels
 {
@@ -733,7 +731,7 @@ namespace IXTANEX.ViewModels
                         WriteBuffer = ByteArrayConvert.hexStringToByteArray(SendStr);
                         if (Crc16Send)
                         {
-                            byte[] crc_byte = ModbusUtils.ToModbus(WriteBuffer);
+                            byte[] crc_byte = AutoResponseModel.ToModbus(WriteBuffer);
                             List<byte> sendList = WriteBuffer.ToList();
                             sendList.AddRange(crc_byte);
                             WriteBuffer = sendList.ToArray();
@@ -944,6 +942,7 @@ namespace IXTANEX.ViewModels
                 // bytes, and RecvDataCount is unaffected.
                 RecvModel.RecvData = RecvModel.RecvData.Substring(RecvModel.RecvData.Length - 20480, 20480);
             }
+            AutoRespose(data);
         }
         /// <summary>
         /// 自动回复
@@ -1031,7 +1030,7 @@ namespace IXTANEX.ViewModels
                                         byte[] writeBuffer = Encoding.Default.GetBytes(sendText);
                                         SendLen = Encoding.Default.GetByteCount(sendText);
                                         //计算校验
-                                        if (viewItem.RecevieVerify.Equals(XStatic.RecevieVerifyList[0]))
+                                        if (XStatic.RecevieVerifyList[0].Equals(viewItem.RecevieVerify))
                                         {
                                             byte[] crc_byte = AutoResponseModel.ToModbus(writeBuffer);
                                             List<byte> sendList = writeBuffer.ToList();

@@ -395,7 +395,6 @@ namespace IXTANEX.Models
 
         public void CoreConnectDataContext()
         {
-            ConnentType = 0;
             SPBaudRate = 9600;
             SPLocalIP = "127.0.0.1";
             SPLocalPort = 9000;

@@ -42,7 +42,6 @@ namespace IXTANEX.Models
 
         public void HelpDataContext()
         {
-            ReducedEnable = false;
             ViewVisibility = "Visible";
         }
     }

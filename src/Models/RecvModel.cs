@@ -160,7 +160,6 @@ namespace IXTANEX.Models
             RecvEnable = GetLanguage("允许");
             RecvAutoSave = GetLanguage("已停止");
             RecvData = "";
-            RecvHeader = string.Format(cultureInfo, GetLanguage("接收区：已接收{0}字节，接收自动保存[{1}]，接收状态[{2}]"), RecvDataCount, RecvAutoSave, RecvEnable);
         }
     }
 }

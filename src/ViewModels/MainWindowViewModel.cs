@@ -1240,6 +1240,7 @@ namespace IXTANEX.ViewModels
             HexSend = false;
             AutoSend = false;
             SaveRecv = false;
+            SetRevHeader();
         }
     }
 }

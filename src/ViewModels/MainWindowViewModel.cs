@@ -424,7 +424,7 @@ namespace IXTANEX.ViewModels
                 else if(CoreConnectModel.ConnentType == 1)
                 {
                     // IPAddress.Parse throws FormatException on a malformed address. The final
-                    // catch-all turns that into the exception message and calls CloseSP.
+                    // catch-all calls CloseSP and then shows the exception message.
                     IPAddress localIP = IPAddress.Parse(CoreConnectModel.SPLocalIP);
                     IPAddress remoteIP = IPAddress.Parse(CoreConnectModel.SPRemoteIP);
                     coreConnect.SetConnectType(WITCommunication.Component.ConnectType.UDP);
@@ -492,38 +492,38 @@ namespace IXTANEX.ViewModels
             }
             catch (UnauthorizedAccessException e)
             {
-                DepictInfo = string.Format(cultureInfo, GetLanguage("[{0}]端口访问被拒绝"), e.HResult.ToString("X", cultureInfo));
                 CloseSP();
+                DepictInfo = string.Format(cultureInfo, GetLanguage("[{0}]端口访问被拒绝"), e.HResult.ToString("X", cultureInfo));
                 return false;
             }
             catch (ArgumentOutOfRangeException e)
             {
-                DepictInfo = string.Format(cultureInfo, GetLanguage("串口属性{0}是非法的"), e.ParamName);
                 CloseSP();
+                DepictInfo = string.Format(cultureInfo, GetLanguage("串口属性{0}是非法的"), e.ParamName);
                 return false;
             }
             catch (ArgumentException e)
             {
-                DepictInfo = string.Format(cultureInfo, GetLanguage("串口{0}不支持"), e.ParamName);
                 CloseSP();
+                DepictInfo = string.Format(cultureInfo, GetLanguage("串口{0}不支持"), e.ParamName);
                 return false;
             }
             catch (IOException e)
             {
-                DepictInfo = string.Format(cultureInfo, GetLanguage("[{0}]端口处于无效状态"), e.HResult.ToString("X", cultureInfo));
                 CloseSP();
+                DepictInfo = string.Format(cultureInfo, GetLanguage("[{0}]端口处于无效状态"), e.HResult.ToString("X", cultureInfo));
                 return false;
             }
             catch (InvalidOperationException e)
             {
-                DepictInfo = string.Format(cultureInfo, GetLanguage("[{0}]指定连接已经打开"), e.HResult.ToString("X", cultureInfo));
                 CloseSP();
+                DepictInfo = string.Format(cultureInfo, GetLanguage("[{0}]指定连接已经打开"), e.HResult.ToString("X", cultureInfo));
                 return false;
             }
             catch (Exception e)
             {
-                DepictInfo = string.Format(cultureInfo, e.Message);
                 CloseSP();
+                DepictInfo = string.Format(cultureInfo, e.Message);
                 return false;
             }
         }
@@ -536,6 +536,7 @@ namespace IXTANEX.ViewModels
         {
             try
             {
+                AutoSend = false;
                 deviceModel.CloseDevice();
                 CoreConnectModel.SPBrush = Brushes.Red;
                 CoreConnectModel.OpenCloseSP = string.Format(cultureInfo, GetLanguage("打开"));
@@ -630,10 +631,7 @@ namespace IXTANEX.ViewModels
                         // though, so the toggle shows on with no thread running.
                         if (SendModel.AutoSendNum > 0)
                         {
-                            // Starts a new thread on every set to true without stopping an
-                            // existing one. Only the newest thread is kept in
-                            // AutoSendDispatcherTimer, so StopAutoSendTimer cannot stop earlier
-                            // ones.
+                            // Every set to true restarts the thread with the current interval.
                             StartAutoSendTimer(SendModel.AutoSendNum);
                         }
                         else
@@ -651,9 +649,8 @@ namespace IXTANEX.ViewModels
         }
 
         /// <summary>
-        /// Sends the send-window contents every interval milliseconds until the thread is aborted.
-        /// It does not stop by itself when the connection closes, but Send does nothing while the
-        /// device is closed.
+        /// Sends the send-window contents every interval milliseconds until the thread is aborted,
+        /// which CloseSP and Dispose also do.
         /// </summary>
         public void AutoSendDispatcherTimer_Tick()
         {
@@ -668,8 +665,7 @@ namespace IXTANEX.ViewModels
         {
             lock (autoSendLock)
             {
-                // The interval is a shared field, so a restart changes the period of any loop that
-                // is still running as well.
+                StopAutoSendTimer();
                 this.interval = interval;
                 AutoSendDispatcherTimer = new Thread(AutoSendDispatcherTimer_Tick);
                 AutoSendDispatcherTimer.IsBackground = true;
@@ -703,9 +699,9 @@ namespace IXTANEX.ViewModels
         /// </summary>
         public void Send()
         {
-            // Only the CR/LF option is passed on. The None, CR and LF choices have no effect on
-            // what is sent.
-            Send(SendModel.SendData, HexSend, SendModel.Crc16Send, SendModel.SumSend, SendModel.CrLfEnable);
+            // CR/LF is passed on; CR or LF alone is appended here, in text mode only.
+            string lineEnd = HexSend ? "" : SendModel.CrEnable ? "\r" : SendModel.LfEnable ? "\n" : "";
+            Send(SendModel.SendData + lineEnd, HexSend, SendModel.Crc16Send, SendModel.SumSend, SendModel.CrLfEnable);
         }
         /// <summary>
         /// 发送数据
@@ -923,7 +919,7 @@ namespace IXTANEX.ViewModels
             // 自动保存
             if (SaveRecv)
             {
-                // 异步存储
+                // 存储
                 SaveRecvData(System.Text.Encoding.Default.GetString(data));
             }
             else
@@ -1062,6 +1058,10 @@ namespace IXTANEX.ViewModels
                             {
                                 DepictInfo = string.Format(cultureInfo, GetLanguage("自动回复：发送异常，请检查发送数据"));
                             }
+                            catch (OverflowException)
+                            {
+                                DepictInfo = string.Format(cultureInfo, GetLanguage("自动回复：发送异常，请检查发送数据"));
+                            }
                         }
                     }
                 }
@@ -1069,9 +1069,9 @@ namespace IXTANEX.ViewModels
         }
         
         /// <summary>
-        /// 异步存储数据
+        /// 存储数据
         /// </summary>
-        public async void SaveRecvData(string ReceData)
+        public void SaveRecvData(string ReceData)
         {
             try
             {
@@ -1082,19 +1082,18 @@ namespace IXTANEX.ViewModels
                 {
                     Directory.CreateDirectory(AppDomain.CurrentDomain.BaseDirectory + "\\ReceData\\");
                     // Each call opens the file in append mode and closes it again, so one file per
-                    // day collects all chunks, for example ReceData\20240102.txt. Because the
-                    // method is async void and not awaited, two quick chunks can try to open the
-                    // same file at once; the loser falls into the catch.
+                    // day collects all chunks, for example ReceData\20240102.txt. The write is done
+                    // before the next chunk is handled, so two chunks never open the file at once.
                     using (var DefaultReceDataPath = new StreamWriter(AppDomain.CurrentDomain.BaseDirectory + "\\ReceData\\" + DateTime.Now.ToString("yyyyMMdd", cultureInfo) + ".txt", true))
                     {
-                        await DefaultReceDataPath.WriteAsync(ReceData).ConfigureAwait(false);
+                        DefaultReceDataPath.Write(ReceData);
                     }
                 }
                 else//自动保存在文件选择目录
                 {
                     using (var DefaultReceDataPath = new StreamWriter(DataRecvPath, true))
                     {
-                        await DefaultReceDataPath.WriteAsync(ReceData).ConfigureAwait(false);
+                        DefaultReceDataPath.Write(ReceData);
 
                     }
                 }
@@ -1165,6 +1164,7 @@ namespace IXTANEX.ViewModels
                 // Closes the device even when called with disposing false; deviceModel is then
                 // nulled, so OpenSP, Send and AutoSend must not run after disposal because they
                 // dereference it without a null check.
+                StopAutoSendTimer();
                 deviceModel.CloseDevice();
                 deviceModel = null;
 

@@ -49,7 +49,7 @@ namespace IXTANEX.Models
             while (true)
             {
                 // This gives roughly three ticks a second, so the shown second lags real time by
-                // under about 300 ms. The loop has no exit and ends only with the process.
+                // under about 300 ms. The loop ends when Dispose aborts the thread.
                 Thread.Sleep(300);
                 string text;
                 DateTime now = DateTime.Now;
@@ -86,6 +86,7 @@ namespace IXTANEX.Models
                 {
 
                 }
+                SystemTimer?.Abort();
                 SystemTimer = null;
 
                 disposedValue = true;

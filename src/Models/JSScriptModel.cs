@@ -36,7 +36,7 @@ namespace IXTANEX.Models
         /// Wires the browser for scripts. The script object must be attached here, before any
         /// navigation, or window.external is empty when the page runs.
         /// </summary>
-        public void BrowserIniX()
+        public void BrowserInit()
         {
             //兼容模式
             SetWebBrowserFeatures(10);
@@ -173,8 +173,8 @@ namespace IXTANEX.Models
 
 
         /// <summary>
-        /// Must run before ExecuteScript. ScriptInvoke is created before BrowserIniX because
-        /// BrowserIniX hands it to the browser.
+        /// Must run before ExecuteScript. ScriptInvoke is created before BrowserInit because
+        /// BrowserInit hands it to the browser.
         /// </summary>
         public void JSScriptModelContext(WebBrowser webBrowser,MainWindowViewModel mainWindowViewModel)
         {
@@ -182,7 +182,7 @@ namespace IXTANEX.Models
             this.mainWindowViewModel = mainWindowViewModel;
             ScriptInvoke = new ScriptInvoke(ScriptBrowser, mainWindowViewModel);
 
-            BrowserIniX();
+            BrowserInit();
         }
     }
     /// <summary>

@@ -63,17 +63,17 @@ namespace IXTANEX.Models
 
                 // Malformed JSON throws here, before Clear, so the current rules are kept. A
                 // literal null leaves the list empty.
-                AViewItem[] dictionary = javaScriptSerializer.Deserialize<AViewItem[]>(text);
+                AViewItem[] viewItems = javaScriptSerializer.Deserialize<AViewItem[]>(text);
 
                 Items.Clear();
-                if (dictionary!=null)
+                if (viewItems!=null)
                 {
-                    for(int i = 0; i < dictionary.Length; i++)
+                    for(int i = 0; i < viewItems.Length; i++)
                     {
                         // No is renumbered from 0 in file order, so any No written in the file is
                         // overwritten.
-                        dictionary[i].No = i;
-                        Items.Add(dictionary[i]);
+                        viewItems[i].No = i;
+                        Items.Add(viewItems[i]);
                     }
                 }
                 // Returns true even when the file held no rules.
@@ -90,8 +90,8 @@ namespace IXTANEX.Models
         /// </summary>
         public void ExpoertTemplate()
         {
-            AViewItem[] dictionary = new AViewItem[] { new AViewItem() };
-            AViewItem item = dictionary[0];
+            AViewItem[] viewItems = new AViewItem[] { new AViewItem() };
+            AViewItem item = viewItems[0];
             item.No = 1;
             item.Recevie = "AT+INIT";
             item.HexRecevie = true;
@@ -102,20 +102,20 @@ namespace IXTANEX.Models
             item.RecevieVerify = XStatic.RecevieVerifyList[0];
             item.explain = "No是序号可以不用填，Recevie是接收的数据，HexRecevie是16进制接收，Send是发送的数据，Delay是发送延时单位ms，HexSend是发送16进制，AppendCrLf是添加回车换行，RecevieVerify是添加校验可以不填，或者填" + XStatic.RecevieVerifyList[0];
 
-            string json = JsonConvert.SerializeObject(dictionary, Formatting.Indented);
+            string json = JsonConvert.SerializeObject(viewItems, Formatting.Indented);
             
             // Seconds since 1970 UTC, including the fraction, make each exported file name
             // distinct.
             TimeSpan realTime = (DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0));
-            string random = TempDir + "/" + realTime.TotalSeconds + "template.json";
+            string templatePath = TempDir + "/" + realTime.TotalSeconds + "template.json";
 
 
-            File.Create(random).Close();
-            File.WriteAllText(random, json);
+            File.Create(templatePath).Close();
+            File.WriteAllText(templatePath, json);
             
 
             // Opens the file in the program the system associates with .json.
-            System.Diagnostics.Process.Start(random);
+            System.Diagnostics.Process.Start(templatePath);
         }
 
 

@@ -613,12 +613,12 @@ namespace IXTANEX.ViewModels
             set
             {
 
-                WITCoreConnect mSerialPort = deviceModel.coreConnect;
+                WITCoreConnect coreConnect = deviceModel.coreConnect;
 
                 // Auto-send can only be switched while a connection is open. Otherwise the
                 // assignment is ignored entirely, including at construction, where the field stays
                 // false.
-                if (mSerialPort != null && deviceModel.isOpen)
+                if (coreConnect != null && deviceModel.isOpen)
                 {
                     if (_AutoSend != value)
                     {
@@ -714,8 +714,8 @@ namespace IXTANEX.ViewModels
             try
             {
                 StringBuilder SendDataString = new StringBuilder();// 情况全局变量的值
-                WITCoreConnect mSerialPort = deviceModel.coreConnect;
-                if (mSerialPort != null && deviceModel.isOpen)
+                WITCoreConnect coreConnect = deviceModel.coreConnect;
+                if (coreConnect != null && deviceModel.isOpen)
                 {
                     int SendLen = 0;// 需要发送的数据长度
                     byte[] WriteBuffer = new byte[0];
@@ -776,7 +776,7 @@ namespace IXTANEX.ViewModels
                     }
                     SendLen = WriteBuffer.Length;
                     //串口发送
-                    mSerialPort.SendData(WriteBuffer);
+                    coreConnect.SendData(WriteBuffer);
 
                     // SRSCount collects bytes sent since the last refresh. About once a second it
                     // is shown with the running total and then reset. Sends within the same second
@@ -986,8 +986,8 @@ namespace IXTANEX.ViewModels
                             //发送逻辑
                             try
                             {
-                                WITCoreConnect mSerialPort = deviceModel.coreConnect;
-                                if (mSerialPort != null && deviceModel.isOpen)
+                                WITCoreConnect coreConnect = deviceModel.coreConnect;
+                                if (coreConnect != null && deviceModel.isOpen)
                                 {
                                     int SendLen = 0;// 需要发送的数据长度
                                     if (viewItem.HexSend)
@@ -1004,7 +1004,7 @@ namespace IXTANEX.ViewModels
                                             writeBuffer[SendLen++] = byte.Parse(byteStr, NumberStyles.AllowHexSpecifier, cultureInfo);
                                         }
 
-                                        mSerialPort.SendData(writeBuffer);//发送数据
+                                        coreConnect.SendData(writeBuffer);//发送数据
 
                                         if (RecvModel.ShowSend)
                                         {
@@ -1035,7 +1035,7 @@ namespace IXTANEX.ViewModels
                                             SendLen = writeBuffer.Length;
                                         }
 
-                                        mSerialPort.SendData(writeBuffer);//发送数据
+                                        coreConnect.SendData(writeBuffer);//发送数据
 
                                         if (RecvModel.ShowSend)
                                         {
@@ -1084,16 +1084,16 @@ namespace IXTANEX.ViewModels
                     // Each call opens the file in append mode and closes it again, so one file per
                     // day collects all chunks, for example ReceData\20240102.txt. The write is done
                     // before the next chunk is handled, so two chunks never open the file at once.
-                    using (var DefaultReceDataPath = new StreamWriter(AppDomain.CurrentDomain.BaseDirectory + "\\ReceData\\" + DateTime.Now.ToString("yyyyMMdd", cultureInfo) + ".txt", true))
+                    using (var receDataWriter = new StreamWriter(AppDomain.CurrentDomain.BaseDirectory + "\\ReceData\\" + DateTime.Now.ToString("yyyyMMdd", cultureInfo) + ".txt", true))
                     {
-                        DefaultReceDataPath.Write(ReceData);
+                        receDataWriter.Write(ReceData);
                     }
                 }
                 else//自动保存在文件选择目录
                 {
-                    using (var DefaultReceDataPath = new StreamWriter(DataRecvPath, true))
+                    using (var receDataWriter = new StreamWriter(DataRecvPath, true))
                     {
-                        DefaultReceDataPath.Write(ReceData);
+                        receDataWriter.Write(ReceData);
 
                     }
                 }

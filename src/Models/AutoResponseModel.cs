@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Web.Script.Serialization;
 using System.Windows;
@@ -23,7 +24,7 @@ namespace IXTANEX.Models
             get { return _AutoResponseEnable; }
             set
             {
-                if (!(_AutoResponseEnable == value))
+                if (_AutoResponseEnable != value)
                 {
                     _AutoResponseEnable = value;
                     RaisePropertyChanged("AutoResponseEnable");
@@ -33,8 +34,8 @@ namespace IXTANEX.Models
         private string _ChooseFile;
 
 
-        public System.Collections.ObjectModel.ObservableCollection<AViewItem> _Items = new System.Collections.ObjectModel.ObservableCollection<AViewItem>();
-        public System.Collections.ObjectModel.ObservableCollection<AViewItem> Items
+        public ObservableCollection<AViewItem> _Items = new ObservableCollection<AViewItem>();
+        public ObservableCollection<AViewItem> Items
         {
             get
             {
@@ -132,7 +133,7 @@ namespace IXTANEX.Models
             for (int i = 0; i < byteData.Length; i++)//byteCmd为要进行CRC校验的16进制报文
             {
                 // Each data byte is XORed into the low 8 bits only.
-                CRC = (ushort)(CRC ^ Convert.ToUInt16(byteData[i]));
+                CRC = (ushort)(CRC ^ byteData[i]);
                 for (int j = 0; j < 8; j++)
                 {
                     //step3:把存储器中的数据右移一位（朝低位），高位补0，低位移出

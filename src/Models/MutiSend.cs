@@ -129,7 +129,7 @@ namespace IXTANEX.Models
                         i--;
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     Debug.WriteLine("循环发送出错");
                 }

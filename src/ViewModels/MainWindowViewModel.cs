@@ -194,7 +194,7 @@ namespace IXTANEX.ViewModels
             {
                 DepictInfo = string.Format(cultureInfo, "[{0}]当设置为硬件流或硬软件流时，不允许设置RTS", e.HResult.ToString("X", cultureInfo));
             }
-            catch (System.IO.IOException e)
+            catch (IOException e)
             {
                 DepictInfo = string.Format(cultureInfo, "[{0}]端口处于无效状态", e.HResult.ToString("X", cultureInfo));
             }
@@ -220,7 +220,7 @@ namespace IXTANEX.ViewModels
             {
                 DepictInfo = string.Format(cultureInfo, "[{0}]当设置为硬件流或硬软件流时，不允许设置DTR", e.HResult.ToString("X", cultureInfo));
             }
-            catch (System.IO.IOException e)
+            catch (IOException e)
             {
                 DepictInfo = string.Format(cultureInfo, "[{0}]端口处于无效状态", e.HResult.ToString("X", cultureInfo));
             }
@@ -241,7 +241,7 @@ namespace IXTANEX.ViewModels
                 {
                 }
             }
-            catch (System.IO.IOException e)
+            catch (IOException e)
             {
                 DepictInfo = string.Format(cultureInfo, "[{0}]端口处于无效状态", e.HResult.ToString("X", cultureInfo));
             }
@@ -266,7 +266,7 @@ namespace IXTANEX.ViewModels
                 {
                 }
             }
-            catch (System.IO.IOException e)
+            catch (IOException e)
             {
                 DepictInfo = string.Format(cultureInfo, "[{0}]端口处于无效状态", e.HResult.ToString("X", cultureInfo));
             }
@@ -291,7 +291,7 @@ namespace IXTANEX.ViewModels
                 {
                 }
             }
-            catch (System.IO.IOException e)
+            catch (IOException e)
             {
                 DepictInfo = string.Format(cultureInfo, "[{0}]端口处于无效状态", e.HResult.ToString("X", cultureInfo));
             }
@@ -316,7 +316,7 @@ namespace IXTANEX.ViewModels
                 {
                 }
             }
-            catch (System.IO.IOException e)
+            catch (IOException e)
             {
                 DepictInfo = string.Format(cultureInfo, "[{0}]端口处于无效状态", e.HResult.ToString("X", cultureInfo));
             }
@@ -459,7 +459,7 @@ namespace IXTANEX.ViewModels
                     // see errors from building the config.
                     deviceModel.OpenDevice();
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     //出现异常了说明串口未打开，我们后续会判断
                 }
@@ -761,7 +761,7 @@ namespace IXTANEX.ViewModels
                         {
                             SendStr += "\r\n";
                         }
-                        WriteBuffer = System.Text.Encoding.Default.GetBytes(SendStr);
+                        WriteBuffer = Encoding.Default.GetBytes(SendStr);
                         if (RecvModel.ShowSend)
                         {
                             if (!RecvModel.RecvData.Equals(""))
@@ -846,7 +846,7 @@ namespace IXTANEX.ViewModels
 
         public void SaveRecvPath()
         {
-            SaveFileDialog dialog = new Microsoft.Win32.SaveFileDialog();
+            SaveFileDialog dialog = new SaveFileDialog();
             dialog.Title = string.Format(cultureInfo, GetLanguage(GetLanguage("接收数据路径选择")));
             // The default file name is today's date in yyyyMMdd format, which matches the daily
             // files of the default save folder. If the dialog is cancelled, the previous path
@@ -920,7 +920,7 @@ namespace IXTANEX.ViewModels
             if (SaveRecv)
             {
                 // 存储
-                SaveRecvData(System.Text.Encoding.Default.GetString(data));
+                SaveRecvData(Encoding.Default.GetString(data));
             }
             else
             {
@@ -952,12 +952,12 @@ namespace IXTANEX.ViewModels
                 // Builds upper-case hex with a space after each byte, so 0x0A 0xFF gives "0A FF ".
                 // Trim on both sides makes the comparison ignore the trailing space, but the rule
                 // still needs exactly one space between bytes and upper-case letters.
-                foreach (int A_byte in recvData)
+                foreach (byte recvByte in recvData)
                 {
-                    hexRecvStr += string.Format(cultureInfo, "{0:X2} ", A_byte);
+                    hexRecvStr += string.Format(cultureInfo, "{0:X2} ", recvByte);
                 }
 
-                string strRecvStr = System.Text.Encoding.Default.GetString(recvData);
+                string strRecvStr = Encoding.Default.GetString(recvData);
 
                 ObservableCollection<AViewItem> viewItems = AutoResponseModel.Items;
                 if (viewItems != null && viewItems.Count > 0)
@@ -1030,7 +1030,7 @@ namespace IXTANEX.ViewModels
                                         {
                                             byte[] crc_byte = AutoResponseModel.ToModbus(writeBuffer);
                                             List<byte> sendList = writeBuffer.ToList();
-                                            sendList.AddRange(crc_byte.ToList());
+                                            sendList.AddRange(crc_byte);
                                             writeBuffer = sendList.ToArray();
                                             SendLen = writeBuffer.Length;
                                         }
